@@ -35,8 +35,7 @@ namespace SmallHouse {
 		protected void Page_Load(object sender, System.EventArgs e) 
 		{
 			Utility = new CCUtility(this);
-			string myConnectionString=String.Format(
-			"server=dbserver.example;database=SmallHouse;User ID=sa;Pwd=");
+			string myConnectionString=System.Web.Configuration.WebConfigurationManager.AppSettings["ConnectionString"];
 			myConnection=new System.Data.SqlClient.SqlConnection(myConnectionString);
 			myConnection.Open();
 			myDataSet=new System.Data.DataSet();
@@ -116,12 +115,14 @@ namespace SmallHouse {
 			try
 			{
 				DataGrid1.DataBind();
+				if(DataGrid1.CurrentPageIndex>=DataGrid1.PageCount)
+					throw new ArgumentOutOfRangeException("CurrentPageIndex");
 			}
 			catch
 			{
-				// DataBind throws when the stored page index is past the last page, which happens
-				// after a delete or a narrower filter leaves fewer rows. Falling back to the last
-				// page keeps the grid showing data.
+				// The stored page index is past the last page after a delete or a narrower filter
+				// leaves fewer rows (.NET's DataBind throws then, Mono's shows no rows). Falling
+				// back to the last page keeps the grid showing data.
 				DataGrid1.CurrentPageIndex = DataGrid1.PageCount-1;
 				DataGrid1.DataBind();
 			}
