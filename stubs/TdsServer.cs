@@ -23,7 +23,7 @@ class TdsServer {
 		while(true)
 		{
 			Stream client = listener.AcceptTcpClient().GetStream();
-			new Thread(() => Serve(client)).Start();
+			new Thread(() => { try { Serve(client); } catch(IOException) { } }).Start();
 		}
 	}
 
