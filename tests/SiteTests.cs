@@ -72,7 +72,8 @@ public class SiteTests(Site site) : IClassFixture<Site>
 	[Fact]
 	public void SortAscendingThenDescending()
 	{
-		string page = site.Post(site.Get(), Link(site.Get(), "日"));
+		string page = site.Get();
+		page = site.Post(page, Link(page, "日"));
 		Assert.Contains("赵一", page);
 		Assert.DoesNotContain("冯八", page);
 		page = site.Post(page, Link(page, "日"));
@@ -83,7 +84,8 @@ public class SiteTests(Site site) : IClassFixture<Site>
 	[Fact]
 	public void SecondPageThenNarrowerFilterFallsBackToLastPage()
 	{
-		string page = site.Post(site.Get(), Link(site.Get(), "2"));
+		string page = site.Get();
+		page = site.Post(page, Link(page, "2"));
 		Assert.Contains("冯八", page);
 		Assert.DoesNotContain("赵一", page);
 		Assert.Contains("孙三", site.Post(page, "InList", "InList", "李四"));
@@ -94,7 +96,8 @@ public class SiteTests(Site site) : IClassFixture<Site>
 	[InlineData("孙三", "btn_Cancel", "孙三", 3)]
 	public void EditThenUpdateOrCancel(string visitor, string button, string shown, int id)
 	{
-		string page = site.Post(site.Get(), After(site.Get(), visitor, "btn_Edit"));
+		string page = site.Get();
+		page = site.Post(page, After(page, visitor, "btn_Edit"));
 		page = site.Post(page, After(page, "", button), After(page, "", "TextBox4"), "钱二改");
 		Assert.Contains("<td>" + shown + "</td>", page);
 		Assert.DoesNotContain("TextBox", page);
