@@ -73,6 +73,10 @@ namespace SmallHouse {
 			}
 		}
 
+		protected void Page_Unload(object sender, System.EventArgs e)
+		{
+			myConnection.Close();
+		}
 
 		protected override void OnInit(EventArgs e)
 		{
